@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public class ShamanScript : MonoBehaviour
 {
     /// <summary>
-    /// Trimming starts only once the list holds more than 10, so it can reach 11 entries.
+    /// The most arrows that the list and the row hold; the oldest is dropped to make room.
     /// </summary>
     private const int MAXLISTCOUNT = 10;
 
@@ -99,7 +99,7 @@ public class ShamanScript : MonoBehaviour
     {
         // Drops the oldest arrow from both the list and the container, keeping the two aligned
         // index for index.
-        if(directionList.Count > MAXLISTCOUNT) 
+        if(directionList.Count >= MAXLISTCOUNT) 
         {
             Debug.Log("Siliniyor: " + directionList[0]);
             directionList.RemoveAt(0);
