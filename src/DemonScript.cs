@@ -97,6 +97,8 @@ public class DemonScript : MonoBehaviour {
 		if(died) {
 			if(EnemyDied != null)
 				EnemyDied(id);	
+			// Destroy waits for the frame's end, so this stops another shaman's list from killing it again.
+			enabled = false;
 			Destroy(container.gameObject);
 			Destroy(gameObject);
 		}

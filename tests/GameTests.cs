@@ -104,6 +104,22 @@ public class GameTests
     }
 
     [Fact]
+    public void TwoShamansTypingOneDemonsPatternInTheSameFrameKillItOnce()
+    {
+        GameScene.controller.StartGame((int)GameType.two);
+        var died = new List<int>();
+        DemonScript.combo record = died.Add;
+        DemonScript.EnemyDied += record;
+        foreach (Direction arrow in Row(All<DemonScript>()[0]))
+        {
+            Engine.RunFrame(playerKeys[0][(int)arrow], playerKeys[1][(int)arrow]);
+        }
+        DemonScript.EnemyDied -= record;
+        Assert.Contains(0, died);
+        Assert.Equal(died.Distinct(), died);
+    }
+
+    [Fact]
     public void TypingAddsArrowsInOrderAndKeepsTheNewestTen()
     {
         GameScene.controller.StartGame((int)GameType.single);
