@@ -59,9 +59,9 @@ public class DemonScript : MonoBehaviour {
 
 	void CreateDirectionObjects ()
 	{
-		container = (DirectionContainerScript)Instantiate (GlobalObjects.directionContainerPrefab, Vector3.zero, Quaternion.identity);
-		((Component)container).transform.SetParent (transform);
-		((Component)container).transform.localPosition = Vector3.back;
+		container = Instantiate (GlobalObjects.directionContainerPrefab, Vector3.zero, Quaternion.identity);
+		container.transform.SetParent (transform);
+		container.transform.localPosition = Vector3.back;
 
 		foreach (var item in enemy) {
 			container.AddDirection (item);

@@ -61,20 +61,20 @@ public class GameController : MonoBehaviour
     {
         if (index == 1)
         {
-            ShamanScript shaman = Instantiate(shamanPrefab, new Vector3(0f, -3.5f, 0f), Quaternion.identity) as ShamanScript;
+            ShamanScript shaman = Instantiate(shamanPrefab, new Vector3(0f, -3.5f, 0f), Quaternion.identity);
             Debug.Log(shaman);
             shaman.SetData(new KeyCode[] {KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.LeftArrow}, 0);
         }
 
         else
         {
-            ShamanScript shaman1 = Instantiate(shamanPrefab, new Vector3(-6f, -3.5f, 0f), Quaternion.identity) as ShamanScript;
+            ShamanScript shaman1 = Instantiate(shamanPrefab, new Vector3(-6f, -3.5f, 0f), Quaternion.identity);
             shaman1.SetData(new KeyCode[] {KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.LeftArrow}, 0);
             
-            ShamanScript shaman2 = Instantiate(shamanPrefab, new Vector3(6f, -3.5f, 0f), Quaternion.identity) as ShamanScript;
+            ShamanScript shaman2 = Instantiate(shamanPrefab, new Vector3(6f, -3.5f, 0f), Quaternion.identity);
             shaman2.SetData(new KeyCode[] {KeyCode.W, KeyCode.D, KeyCode.S, KeyCode.A}, 1);
 
-            ShamanScript shaman3 = Instantiate(shamanPrefab, new Vector3(0f, -3.5f, 0f), Quaternion.identity) as ShamanScript;
+            ShamanScript shaman3 = Instantiate(shamanPrefab, new Vector3(0f, -3.5f, 0f), Quaternion.identity);
             Debug.Log(shaman3);
             shaman3.SetData(new KeyCode[] {KeyCode.U, KeyCode.K, KeyCode.J, KeyCode.H}, 2);
         }
@@ -133,14 +133,13 @@ public class GameController : MonoBehaviour
                 Direction dir = (Direction) UnityEngine.Random.Range(0, 4);
                 intList[i].Add(dir);
             }
-            GameObject enemy = Instantiate(demonPrefab, new Vector3(UnityEngine.Random.Range(-9.3f,9.3f), UnityEngine.Random.Range(6.5f,9f), 0), Quaternion.identity) as GameObject;
+            GameObject enemy = Instantiate(demonPrefab, new Vector3(UnityEngine.Random.Range(-9.3f,9.3f), UnityEngine.Random.Range(6.5f,9f), 0), Quaternion.identity);
             // The integer Range max is exclusive, so only demons[0] and demons[1] are ever used.
             enemy.GetComponent<SpriteRenderer>().sprite = demons[UnityEngine.Random.Range(0,2)];
             // Adds 0.1 to 0.5 of random speed per demon. With a base of 1.5, a demon moves at 1.6
             // to 2.0.
             enemy.AddComponent<DemonScript>().setData(i, enemyTarget, intList[i], wave.enemySpeed + UnityEngine.Random.Range(0.1f,0.5f));
-            DemonScript demonscript = enemy.GetComponent<DemonScript>();
-            demonList.Add(demonscript);        
+            demonList.Add(enemy.GetComponent<DemonScript>());        
         }
     }
 }

@@ -63,7 +63,7 @@ public class ShamanScript : MonoBehaviour
     void Awake()
     {
         directionList = new List<Direction>();
-        container = Instantiate(GlobalObjects.directionContainerPrefab, Vector3.zero, Quaternion.identity) as DirectionContainerScript;
+        container = Instantiate(GlobalObjects.directionContainerPrefab, Vector3.zero, Quaternion.identity);
         container.transform.SetParent(this.transform);
         container.transform.localPosition = new Vector3(0, 1f, -1f);
     }
