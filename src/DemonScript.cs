@@ -6,13 +6,13 @@ public class DemonScript : MonoBehaviour {
 	public delegate void EndGame ();
 	public static event EndGame OnGameEnd;
 
-	public delegate void combo (int enemyId);
-	public static event combo EnemyDied;
+	public delegate void EnemyDeath (int enemyId);
+	public static event EnemyDeath EnemyDied;
 
 	public delegate void firstMatch (int firstMatch, int enemyComboSize, int shamanId);
 	public static event firstMatch matches;
 
-	public GameObject position1;
+	public GameObject target;
 	public float speed = 1.0f;
 	private int id;
 	private bool died;
@@ -45,12 +45,12 @@ public class DemonScript : MonoBehaviour {
 	}
 
 	void Update () {
-		transform.position = Vector3.MoveTowards(transform.position, position1.transform.position, speed * Time.deltaTime);
+		transform.position = Vector3.MoveTowards(transform.position, target.transform.position, speed * Time.deltaTime);
 	}
 
 	public void setData(int id, GameObject shaman, List<Direction> enemy, float speed)
 	{
-		position1 = shaman;
+		target = shaman;
 		this.id = id;
 		this.enemy = enemy;
 		this.speed = speed;

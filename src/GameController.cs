@@ -38,17 +38,17 @@ public class GameController : MonoBehaviour
     {
         // Every demon death counts down the current wave. When it reaches zero the next wave is
         // spawned.
-        DemonScript.EnemyDied += enemyCount;
-        DemonScript.OnGameEnd += ShamanScript_OnGameEnd;
+        DemonScript.EnemyDied += DemonScript_EnemyDied;
+        DemonScript.OnGameEnd += DemonScript_OnGameEnd;
     }
 
     void OnDisable()
     {
-        DemonScript.EnemyDied -= enemyCount;
-        DemonScript.OnGameEnd -= ShamanScript_OnGameEnd;
+        DemonScript.EnemyDied -= DemonScript_EnemyDied;
+        DemonScript.OnGameEnd -= DemonScript_OnGameEnd;
     }
 
-    private void ShamanScript_OnGameEnd()
+    private void DemonScript_OnGameEnd()
     {
         gameOverPanel.SetActive(true);
     }
@@ -79,7 +79,7 @@ public class GameController : MonoBehaviour
             shaman3.SetData(new KeyCode[] {KeyCode.U, KeyCode.K, KeyCode.J, KeyCode.H}, 2);
         }
 
-        enemyDecrease();
+        spawnWave();
         startPanel.SetActive(false);
     }
 
@@ -88,7 +88,7 @@ public class GameController : MonoBehaviour
         SceneManager.LoadScene("Game");
     }
 
-    private void enemyDecrease()
+    private void spawnWave()
     {
         // Past the last wave, the editor is paused through Debug.Break instead of spawning more.
         if(wavenumber < enemyWaveList.Count && enemyWaveList[wavenumber] != null)
@@ -108,37 +108,37 @@ public class GameController : MonoBehaviour
         }
     }
 
-    private void enemyCount(int signcount)
+    private void DemonScript_EnemyDied(int enemyId)
     {
         // Moves to the next wave only when the count hits exactly zero, so extra death events
         // after that do not advance it again.
         enemycount--;
         if(enemycount == 0) {
             wavenumber++;
-            enemyDecrease();
+            spawnWave();
         }
     }
 
     void CreateWave(EnemyWave wave) 
     {
-        List<List<Direction>> intList = new List<List<Direction>>();
+        List<List<Direction>> patterns = new List<List<Direction>>();
         int enemyCount = wave.getEnemyCount();
         for (int i = 0; i < enemyCount; i++)
         {
-            intList.Add(new List<Direction>());
+            patterns.Add(new List<Direction>());
             for (int size = 0; size < wave.getSignCount(); size++) 
             {
                 // Casts 0 to 3 onto the Direction values, so the enum order must stay Up, Right,
                 // Down, Left.
                 Direction dir = (Direction) UnityEngine.Random.Range(0, 4);
-                intList[i].Add(dir);
+                patterns[i].Add(dir);
             }
             GameObject enemy = Instantiate(demonPrefab, new Vector3(UnityEngine.Random.Range(-9.3f,9.3f), UnityEngine.Random.Range(6.5f,9f), 0), Quaternion.identity);
             // The integer Range max is exclusive, so only demons[0] and demons[1] are ever used.
             enemy.GetComponent<SpriteRenderer>().sprite = demons[UnityEngine.Random.Range(0,2)];
             // Adds 0.1 to 0.5 of random speed per demon. With a base of 1.5, a demon moves at 1.6
             // to 2.0.
-            enemy.AddComponent<DemonScript>().setData(i, enemyTarget, intList[i], wave.enemySpeed + UnityEngine.Random.Range(0.1f,0.5f));
+            enemy.AddComponent<DemonScript>().setData(i, enemyTarget, patterns[i], wave.enemySpeed + UnityEngine.Random.Range(0.1f,0.5f));
             demonList.Add(enemy.GetComponent<DemonScript>());        
         }
     }

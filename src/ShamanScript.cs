@@ -95,7 +95,7 @@ public class ShamanScript : MonoBehaviour
         }
     }
 
-    void AddKeyToList(Direction dict)
+    void AddKeyToList(Direction dir)
     {
         // Drops the oldest arrow from both the list and the container, keeping the two aligned
         // index for index.
@@ -105,9 +105,9 @@ public class ShamanScript : MonoBehaviour
             directionList.RemoveAt(0);
             container.RemoveDirection(0, 1);
         }
-        directionList.Add(dict);
-        Debug.Log("Ekleniyor: " + dict);
-        CreateDirectionObjects(dict);
+        directionList.Add(dir);
+        Debug.Log("Ekleniyor: " + dir);
+        CreateDirectionObjects(dir);
         this.gameObject.GetComponent<SpriteRenderer>().sprite = shamanFrames[UnityEngine.Random.Range(0,shamanFrames.Length)];
 
         if(OnListUpdated != null)
@@ -118,8 +118,8 @@ public class ShamanScript : MonoBehaviour
         }
     }
 
-    void CreateDirectionObjects(Direction dict)
+    void CreateDirectionObjects(Direction dir)
     { 
-        container.AddDirection(dict);
+        container.AddDirection(dir);
     }
 }

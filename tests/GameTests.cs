@@ -108,7 +108,7 @@ public class GameTests
     {
         GameScene.controller.StartGame((int)GameType.two);
         var died = new List<int>();
-        DemonScript.combo record = died.Add;
+        DemonScript.EnemyDeath record = died.Add;
         DemonScript.EnemyDied += record;
         foreach (Direction arrow in Row(All<DemonScript>()[0]))
         {
