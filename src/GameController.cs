@@ -59,7 +59,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     public void StartGame(int index)
     {
-        if (index == 1)
+        if (index == (int)GameType.single)
         {
             ShamanScript shaman = Instantiate(shamanPrefab, new Vector3(0f, -3.5f, 0f), Quaternion.identity);
             Debug.Log(shaman);
